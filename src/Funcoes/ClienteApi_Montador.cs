@@ -39,7 +39,7 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
                     }
                     else if (item.Valor != null)
                     {
-                        // Values are not URL-encoded; a value with & or = corrupts the query.
+                        // Values are URL-encoded, so & = + and spaces reach the server whole.
                         string? valor = item.Valor?.ToString();
 
                         // DateTime goes through DataHora.ToStringJsonFormat instead of the
@@ -50,7 +50,7 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
                             valor = valorData.HasValue ? DataHora.ToStringJsonFormat(valorData.Value) : null;
                         }
 
-                        listaQuery_Temp.Add($"{item.Nome}={valor}");
+                        listaQuery_Temp.Add($"{item.Nome}={Uri.EscapeDataString(valor ?? "")}");
                     }
                 }
 

@@ -5,6 +5,11 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
 {
     public static class DataHora
     {
+        /// <summary>
+        /// NTP server asked by GetNetworkTime here and in DataHora_SemFusoHorario.
+        /// </summary>
+        public static string ServidorNtp { get; set; } = "a.ntp.br";
+
         public static DateTime DataHoraAtual()
         {
             DateTime? agora = GetNetworkTime();
@@ -35,13 +40,14 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
         /// <returns></returns>
         public static DateTime DataOntemUtil()
         {
+            DateTime hoje = DataAtual();
             int vListaDias = 1;
-            if (DateTime.Today.DayOfWeek == DayOfWeek.Monday)
+            if (hoje.DayOfWeek == DayOfWeek.Monday)
                 vListaDias = 3;
-            if (DateTime.Today.DayOfWeek == DayOfWeek.Sunday)
+            if (hoje.DayOfWeek == DayOfWeek.Sunday)
                 vListaDias = 2;
 
-            return DataAtual().AddDays(-vListaDias);
+            return hoje.AddDays(-vListaDias);
         }
         public static DateTime DiasUteisAtras(DateTime data, int numDiasUteis)
         {
@@ -113,13 +119,14 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
         /// <returns></returns>
         public static DateTime DataAmanhaUtil()
         {
+            DateTime hoje = DataAtual();
             int vListaDias = 1;
-            if (DateTime.Today.DayOfWeek == DayOfWeek.Friday)
+            if (hoje.DayOfWeek == DayOfWeek.Friday)
                 vListaDias = 3;
-            if (DateTime.Today.DayOfWeek == DayOfWeek.Saturday)
+            if (hoje.DayOfWeek == DayOfWeek.Saturday)
                 vListaDias = 2;
 
-            return DataAtual().AddDays(vListaDias);
+            return hoje.AddDays(vListaDias);
         }
         public static DateTime DataOntem()
         {
@@ -150,7 +157,7 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
             ntpData[0] = 0x1B; //LI = 0 (no warning), VN = 3 (IPv4 only), Mode = 3 (Client Mode)
 
             // Resolve IP address of the server.
-            var addresses = Dns.GetHostEntry("a.ntp.br").AddressList;
+            var addresses = Dns.GetHostEntry(ServidorNtp).AddressList;
             var ipEndPoint = new IPEndPoint(addresses[0], 123);
 
             using (var socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))

@@ -35,13 +35,14 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
         /// <returns></returns>
         public static DateTime DataOntemUtil()
         {
+            DateTime hoje = DataAtual();
             int vListaDias = 1;
-            if (DateTime.Today.DayOfWeek == DayOfWeek.Monday)
+            if (hoje.DayOfWeek == DayOfWeek.Monday)
                 vListaDias = 3;
-            if (DateTime.Today.DayOfWeek == DayOfWeek.Sunday)
+            if (hoje.DayOfWeek == DayOfWeek.Sunday)
                 vListaDias = 2;
 
-            return DataAtual().AddDays(-vListaDias);
+            return hoje.AddDays(-vListaDias);
         }
         public static DateTime DiasUteisAtras(DateTime data, int numDiasUteis)
         {
@@ -113,13 +114,14 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
         /// <returns></returns>
         public static DateTime DataAmanhaUtil()
         {
+            DateTime hoje = DataAtual();
             int vListaDias = 1;
-            if (DateTime.Today.DayOfWeek == DayOfWeek.Friday)
+            if (hoje.DayOfWeek == DayOfWeek.Friday)
                 vListaDias = 3;
-            if (DateTime.Today.DayOfWeek == DayOfWeek.Saturday)
+            if (hoje.DayOfWeek == DayOfWeek.Saturday)
                 vListaDias = 2;
 
-            return DataAtual().AddDays(vListaDias);
+            return hoje.AddDays(vListaDias);
         }
         public static DateTime DataOntem()
         {
@@ -150,7 +152,7 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
             ntpData[0] = 0x1B; //LI = 0 (no warning), VN = 3 (IPv4 only), Mode = 3 (Client Mode)
 
             // Resolve IP address of the server.
-            var addresses = Dns.GetHostEntry("a.ntp.br").AddressList;
+            var addresses = Dns.GetHostEntry(DataHora.ServidorNtp).AddressList;
             var ipEndPoint = new IPEndPoint(addresses[0], 123);
 
             using (var socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
