@@ -122,8 +122,8 @@ namespace ValriRex.Utilitarios.Backend.Testes
         public void MontarQueryHttp_EscapaValoresDescartaNulosEFormataDatas()
         {
             DateTime data = new DateTime(2024, 1, 2, 3, 4, 5, DateTimeKind.Utc);
-            List<ClienteHttp_Parametro> parametros = new() { new("a", "x&y=z+1"), new("b", null), new("d", data) };
-            string esperado = "api/x?a=x%26y%3Dz%2B1&d=2024-01-02T03%3A04%3A05.0000000Z";
+            List<ClienteHttp_Parametro> parametros = new() { new("a", "x&y=z+1"), new("b", null), new("d", data), new("c&d", 1) };
+            string esperado = "api/x?a=x%26y%3Dz%2B1&d=2024-01-02T03%3A04%3A05.0000000Z&c%26d=1";
 
             Assert.Equal(esperado, ClienteApi_Montador.MontarQueryHttp("api/x", parametros));
             Assert.Equal(esperado, ClienteHttp_Montador.MontarQueryHttp("api/x", parametros));

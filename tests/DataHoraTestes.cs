@@ -59,6 +59,23 @@ namespace ValriRex.Utilitarios.Backend.Testes
         }
 
         [Fact]
+        public void DataHora_SemServidorNtpUsaORelogioDaMaquina()
+        {
+            // Nothing answers NTP on 127.0.0.2: both classes fall back to this machine's clock.
+            DataHora.ServidorNtp = "127.0.0.2";
+            try
+            {
+                DateTime agoraBr = TimeZoneInfo.ConvertTime(DateTime.UtcNow, _zonaBr);
+                Assert.InRange(DataHora.DataHoraAtual(), agoraBr.AddMinutes(-1), agoraBr.AddMinutes(1));
+                Assert.InRange(DataHora_SemFusoHorario.DataHoraAtual(), DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
+            }
+            finally
+            {
+                DataHora.ServidorNtp = "127.0.0.1";
+            }
+        }
+
+        [Fact]
         public void DiasUteis_PulamFimDeSemanaEFormatoJson()
         {
             DateTime sexta = new DateTime(2024, 6, 7);

@@ -17,6 +17,16 @@ namespace ValriRex.Utilitarios.Backend.Testes
             public Cidade? Origem { get; set; }
         }
 
+        public class FalhaNoConstrutor
+        {
+            public Exception Erro { get; }
+
+            public FalhaNoConstrutor(Exception causa)
+            {
+                Erro = Excecao.LancarExcecaoInnerException(causa);
+            }
+        }
+
         public class Pedido
         {
             public int? Numero { get; set; }
@@ -98,6 +108,8 @@ namespace ValriRex.Utilitarios.Backend.Testes
             Assert.Same(amigavel, Excecao.LancarExcecao(amigavel));
             Assert.Same(amigavel, Excecao.LancarExcecaoInnerException(amigavel));
             Assert.EndsWith(": causa", Excecao.LancarExcecaoInnerException(new Exception("fora", new Exception("meio", interna))).Message);
+            // Called from a constructor, the caller's frame holds a ConstructorInfo.
+            Assert.Same(interna, new FalhaNoConstrutor(interna).Erro.InnerException);
 
             Assert.Equal("msg", Excecao.LancarExceptionCustomizada("msg").Message);
             Assert.Equal("ok", Excecao.ValidarNullAndThrow<string>("ok"));

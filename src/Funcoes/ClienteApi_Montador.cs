@@ -39,7 +39,7 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
                     }
                     else if (item.Valor != null)
                     {
-                        // Values are URL-encoded, so & = + and spaces reach the server whole.
+                        // Names and values are URL-encoded, so & = + and spaces reach the server whole.
                         string? valor = item.Valor?.ToString();
 
                         // DateTime goes through DataHora.ToStringJsonFormat instead of the
@@ -50,7 +50,7 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
                             valor = valorData.HasValue ? DataHora.ToStringJsonFormat(valorData.Value) : null;
                         }
 
-                        listaQuery_Temp.Add($"{item.Nome}={Uri.EscapeDataString(valor ?? "")}");
+                        listaQuery_Temp.Add($"{Uri.EscapeDataString(item.Nome)}={Uri.EscapeDataString(valor ?? "")}");
                     }
                 }
 

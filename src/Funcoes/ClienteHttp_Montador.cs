@@ -34,7 +34,7 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
                     }
                     else if (item.Valor != null)
                     {
-                        // Values are URL-encoded where the pair is added; names are not.
+                        // Names and values are URL-encoded where the pair is added.
                         string valor = item.Valor?.ToString();
 
                         // Dates use DataHora.ToStringJsonFormat so the format does not depend on
@@ -45,7 +45,7 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
                             valor = valorData.HasValue ? DataHora.ToStringJsonFormat(valorData.Value) : null;
                         }
 
-                        listaQuery_Temp.Add($"{item.Nome}={Uri.EscapeDataString(valor ?? "")}");
+                        listaQuery_Temp.Add($"{Uri.EscapeDataString(item.Nome)}={Uri.EscapeDataString(valor ?? "")}");
                     }
                 }
 

@@ -12,8 +12,16 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
 
         public static DateTime DataHoraAtual()
         {
-            DateTime? agora = GetNetworkTime();
-            return agora.HasValue ? Convert.ToDateTime(agora) : DateTime.Now;
+            DateTime? agora = null;
+            try
+            {
+                agora = GetNetworkTime();
+            }
+            catch (Exception)
+            {
+                // Servidor NTP inacessível: vale o relógio da máquina, no fuso do Brasil.
+            }
+            return agora.HasValue ? Convert.ToDateTime(agora) : TimeZoneInfo.ConvertTime(DateTime.Now, TimeZoneInfo.FindSystemTimeZoneById("E. South America Standard Time"));
         }
         public static DateTime DataAtual()
         {
@@ -104,7 +112,7 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
 
             //--
             if (IsFeriado(novaData))
-                novaData = ProximoDiaUtil(novaData);
+                novaData = UltimoDiaUtil(novaData);
 
             return novaData;
         }
@@ -158,7 +166,7 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
 
             // Resolve IP address of the server.
             var addresses = Dns.GetHostEntry(ServidorNtp).AddressList;
-            var ipEndPoint = new IPEndPoint(addresses[0], 123);
+            var ipEndPoint = new IPEndPoint(addresses.First(endereco => endereco.AddressFamily == AddressFamily.InterNetwork), 123);
 
             using (var socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
             {

@@ -7,7 +7,15 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
     {
         public static DateTime DataHoraAtual()
         {
-            DateTime? agora = GetNetworkTime();
+            DateTime? agora = null;
+            try
+            {
+                agora = GetNetworkTime();
+            }
+            catch (Exception)
+            {
+                // Servidor NTP inacessível: vale o relógio da máquina.
+            }
             return agora.HasValue ? Convert.ToDateTime(agora) : DateTime.Now;
         }
         public static DateTime DataAtual()
@@ -99,7 +107,7 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
 
             //--
             if (IsFeriado(novaData))
-                novaData = ProximoDiaUtil(novaData);
+                novaData = UltimoDiaUtil(novaData);
 
             return novaData;
         }
@@ -153,7 +161,7 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
 
             // Resolve IP address of the server.
             var addresses = Dns.GetHostEntry(DataHora.ServidorNtp).AddressList;
-            var ipEndPoint = new IPEndPoint(addresses[0], 123);
+            var ipEndPoint = new IPEndPoint(addresses.First(endereco => endereco.AddressFamily == AddressFamily.InterNetwork), 123);
 
             using (var socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
             {

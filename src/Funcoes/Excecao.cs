@@ -39,7 +39,7 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
             if (ex.GetType() == typeof(ExcecaoAmigavel))
                 return ex;
 
-            MethodInfo? metodoAtual = (MethodInfo?)new StackTrace().GetFrame(1)?.GetMethod();
+            MethodBase? metodoAtual = new StackTrace().GetFrame(1)?.GetMethod();
             string? nomeMetodo = metodoAtual?.Name;
             string? nomeClasse = metodoAtual?.DeclaringType?.Name;
 
