@@ -21,21 +21,17 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
             {
                 // Servidor NTP inacessível: vale o relógio da máquina, no fuso do Brasil.
             }
-            return agora.HasValue ? Convert.ToDateTime(agora) : TimeZoneInfo.ConvertTime(DateTime.Now, TimeZoneInfo.FindSystemTimeZoneById("E. South America Standard Time"));
+            return agora.HasValue ? agora.Value : TimeZoneInfo.ConvertTime(DateTime.Now, TimeZoneInfo.FindSystemTimeZoneById("E. South America Standard Time"));
         }
         public static DateTime DataAtual()
         {
-            DateTime? agora = DataHoraAtual();
-            agora = new DateTime?(value: new DateTime(agora.Value.Year, agora.Value.Month, agora.Value.Day));
-
-            return agora.HasValue ? Convert.ToDateTime(agora) : DateTime.MinValue;
+            DateTime agora = DataHoraAtual();
+            return new DateTime(agora.Year, agora.Month, agora.Day);
         }
         public static DateTime DataAtualMeiaNoite()
         {
-            DateTime? agora = DataHoraAtual();
-            agora = new DateTime?(value: new DateTime(agora.Value.Year, agora.Value.Month, agora.Value.Day, 23, 59, 0));
-
-            return agora.HasValue ? agora.Value : DateTime.MinValue;
+            DateTime agora = DataHoraAtual();
+            return new DateTime(agora.Year, agora.Month, agora.Day, 23, 59, 0);
         }
 
         /// <summary>
@@ -49,13 +45,13 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
         public static DateTime DataOntemUtil()
         {
             DateTime hoje = DataAtual();
-            int vListaDias = 1;
+            int quantidadeDias = 1;
             if (hoje.DayOfWeek == DayOfWeek.Monday)
-                vListaDias = 3;
+                quantidadeDias = 3;
             if (hoje.DayOfWeek == DayOfWeek.Sunday)
-                vListaDias = 2;
+                quantidadeDias = 2;
 
-            return hoje.AddDays(-vListaDias);
+            return hoje.AddDays(-quantidadeDias);
         }
         public static DateTime DiasUteisAtras(DateTime data, int numDiasUteis)
         {
@@ -128,23 +124,21 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
         public static DateTime DataAmanhaUtil()
         {
             DateTime hoje = DataAtual();
-            int vListaDias = 1;
+            int quantidadeDias = 1;
             if (hoje.DayOfWeek == DayOfWeek.Friday)
-                vListaDias = 3;
+                quantidadeDias = 3;
             if (hoje.DayOfWeek == DayOfWeek.Saturday)
-                vListaDias = 2;
+                quantidadeDias = 2;
 
-            return hoje.AddDays(vListaDias);
+            return hoje.AddDays(quantidadeDias);
         }
         public static DateTime DataOntem()
         {
-            int vListaDias = 1;
-            return DataAtual().AddDays(-vListaDias);
+            return DataAtual().AddDays(-1);
         }
         public static DateTime DataAmanha()
         {
-            int vListaDias = 1;
-            return DataAtual().AddDays(vListaDias);
+            return DataAtual().AddDays(1);
         }
         public static bool IsFeriado(DateTime data)
         {
