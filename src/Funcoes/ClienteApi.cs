@@ -35,7 +35,7 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
                     // Task.Run moves the await off the caller's synchronization context before
                     // blocking on .Result.
                     result = Task.Run(() => httpClient.GetAsync(rotaComFiltro)).Result;
-                    return CriarRepostaClienteHttp<TSaida>(result, montarRespostaErro);
+                    return CriarRespostaClienteApi<TSaida>(result, montarRespostaErro);
                 }
             }
             catch (Exception ex)
@@ -57,7 +57,7 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
                     rotaComFiltro = ClienteApi_Montador.MontarQueryHttp(rota, listaParametro);
 
                     result = Task.Run(() => httpClient.PostAsJsonAsync(rotaComFiltro, entrada)).Result;
-                    return CriarRepostaClienteHttp<TSaida>(result, montarRespostaErro);
+                    return CriarRespostaClienteApi<TSaida>(result, montarRespostaErro);
                 }
             }
             catch (Exception ex)
@@ -77,7 +77,7 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
                     rotaComFiltro = ClienteApi_Montador.MontarQueryHttp(rota, listaParametro);
 
                     result = Task.Run(() => httpClient.PutAsJsonAsync(rotaComFiltro, entrada)).Result;
-                    return CriarRepostaClienteHttp<TSaida>(result, montarRespostaErro);
+                    return CriarRespostaClienteApi<TSaida>(result, montarRespostaErro);
                 }
             }
             catch (Exception ex)
@@ -107,7 +107,7 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
                     rotaComFiltro = ClienteApi_Montador.MontarQueryHttp(rota, listaParametro);
 
                     result = Task.Run(() => httpClient.PatchAsync(rotaComFiltro, httpContent)).Result;
-                    return CriarRepostaClienteHttp<TSaida>(result, montarRespostaErro);
+                    return CriarRespostaClienteApi<TSaida>(result, montarRespostaErro);
                 }
             }
             catch (Exception ex)
@@ -126,7 +126,7 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
                     // Joins the id onto the route with a slash; with rota "api/x" and id "5" the
                     // request goes to "api/x/5". No query parameters are added.
                     result = Task.Run(() => httpClient.DeleteAsync(rota + "/" + id)).Result;
-                    return CriarRepostaClienteHttp<object>(result, montarRespostaErro);
+                    return CriarRespostaClienteApi<object>(result, montarRespostaErro);
                 }
             }
             catch (Exception ex)
@@ -136,12 +136,12 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
         }
 
         /// <summary>
-        /// Converte a resposta do HttpClient em uma classe genez
+        /// Converte a resposta do HttpClient em uma classe genérica
         /// </summary>
         /// <typeparam name="TResposta">Tipo generico</typeparam>
         /// <param name="result">Resposta da chamada</param>
         /// <returns>Retorna uma resposta no formato generico da classe</returns>
-        private static RespostaClienteApi<TResposta> CriarRepostaClienteHttp<TResposta>(HttpResponseMessage result, MontarRespostaErro? montarRespostaErro = null)
+        private static RespostaClienteApi<TResposta> CriarRespostaClienteApi<TResposta>(HttpResponseMessage result, MontarRespostaErro? montarRespostaErro = null)
         {
             try
             {
@@ -176,9 +176,8 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
 
                     }
 
-                    // Non-null is guaranteed here, so IsValido is false for every non-success
-                    // status.
-                    retorno.Erros = listaErro ?? new List<RespostaErro>();
+                    // Non-null here, so IsValido is false for every non-success status.
+                    retorno.Erros = listaErro;
                 }
                 #endregion
                 else if ((result.Content.Headers.ContentLength ?? 0) != 0)
@@ -195,7 +194,7 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
                     }
                 }
 
-                retorno.Location = result?.Headers?.Location;
+                retorno.Location = result.Headers.Location;
 
                 return retorno;
             }
@@ -233,7 +232,7 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
             {
                 // Message format is "code (name) - request", for example "500
                 // (InternalServerError) - Method: GET, ...".
-                return new Exception("" + $"{(int?)result?.StatusCode} ({result?.StatusCode.ToString()}) - {result?.RequestMessage?.ToString()}", ex);
+                return new Exception($"{(int)result.StatusCode} ({result.StatusCode}) - {result.RequestMessage}", ex);
             }
 
             return ex;

@@ -28,7 +28,7 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
 
 
 
-                List<string> listaQuery_Temp = new List<string>();
+                List<string> listaQuery = new List<string>();
 
                 foreach (var item in listaParametro)
                 {
@@ -40,22 +40,21 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
                     else if (item.Valor != null)
                     {
                         // Names and values are URL-encoded, so & = + and spaces reach the server whole.
-                        string? valor = item.Valor?.ToString();
+                        string? valor = item.Valor.ToString();
 
                         // DateTime goes through DataHora.ToStringJsonFormat instead of the
                         // culture-dependent ToString.
-                        if (item.Valor?.GetType() == typeof(DateTime))
+                        if (item.Valor is DateTime valorData)
                         {
-                            DateTime? valorData = (DateTime?)item.Valor;
-                            valor = valorData.HasValue ? DataHora.ToStringJsonFormat(valorData.Value) : null;
+                            valor = DataHora.ToStringJsonFormat(valorData);
                         }
 
-                        listaQuery_Temp.Add($"{Uri.EscapeDataString(item.Nome)}={Uri.EscapeDataString(valor ?? "")}");
+                        listaQuery.Add($"{Uri.EscapeDataString(item.Nome)}={Uri.EscapeDataString(valor ?? "")}");
                     }
                 }
 
 
-                string query = string.Join("&", listaQuery_Temp);
+                string query = string.Join("&", listaQuery);
                 // Adds "?" only when at least one value was kept; for example, [a=1, b=null] gives
                 // "rota?a=1".
                 return rota + (string.IsNullOrEmpty(query) ? null : "?" + query);

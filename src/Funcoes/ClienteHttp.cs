@@ -42,7 +42,7 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
                 {
                     // Task.Run avoids capturing the caller's context before blocking on .Result.
                     result = Task.Run(() => httpClient.GetAsync(rota)).Result;
-                    return CriarRepostaClienteHttp<T>(result);
+                    return CriarRespostaClienteHttp<T>(result);
                 }
             }
             catch (Exception ex)
@@ -74,7 +74,7 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
                 using (HttpClient httpClient = CriarClienteHttp(baseAddress, token))
                 {
                     result = Task.Run(() => httpClient.PostAsJsonAsync(rota, entrada)).Result;
-                    return CriarRepostaClienteHttp<TSaida>(result);
+                    return CriarRespostaClienteHttp<TSaida>(result);
                 }
             }
             catch (Exception ex)
@@ -107,7 +107,7 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
                 using (HttpClient httpClient = CriarClienteHttp(baseAddress, token))
                 {
                     result = Task.Run(() => httpClient.PutAsJsonAsync(rota, entrada)).Result;
-                    return CriarRepostaClienteHttp<TSaida>(result);
+                    return CriarRespostaClienteHttp<TSaida>(result);
                 }
             }
             catch (Exception ex)
@@ -149,7 +149,7 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
 
                     result = Task.Run(() => httpClient.PatchAsync(rota, httpContent)).Result;
 
-                    return CriarRepostaClienteHttp<TSaida>(result);
+                    return CriarRespostaClienteHttp<TSaida>(result);
                 }
             }
             catch (Exception ex)
@@ -169,7 +169,7 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
                 using (HttpClient httpClient = CriarClienteHttp(baseAddress, token))
                 {
                     result = Task.Run(() => httpClient.DeleteAsync(rota + "/" + id)).Result;
-                    return CriarRepostaClienteHttp<object>(result);
+                    return CriarRespostaClienteHttp<object>(result);
                 }
             }
             catch (Exception ex)
@@ -179,12 +179,12 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
         }
 
         /// <summary>
-        /// Converte a resposta do HttpClient em uma classe genez
+        /// Converte a resposta do HttpClient em uma classe genérica
         /// </summary>
         /// <typeparam name="T">Tipo generico</typeparam>
         /// <param name="result">Resposta da chamada</param>
         /// <returns>Retorna uma resposta no formato generico da classe</returns>
-        private static RespostaClienteHttp<T> CriarRepostaClienteHttp<T>(HttpResponseMessage result)
+        private static RespostaClienteHttp<T> CriarRespostaClienteHttp<T>(HttpResponseMessage result)
         {
             RespostaClienteHttp<T> retorno = new RespostaClienteHttp<T>();
 
@@ -247,7 +247,7 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
             {
                 // Format is "code (name) - request"; without a response the original exception is
                 // returned unchanged.
-                return new Exception("" + $"{(int?)result?.StatusCode} ({result?.StatusCode.ToString()}) - {result?.RequestMessage?.ToString()}", ex);
+                return new Exception($"{(int)result.StatusCode} ({result.StatusCode}) - {result.RequestMessage}", ex);
             }
 
             return ex;

@@ -23,7 +23,7 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
 
 
 
-                List<string> listaQuery_Temp = new List<string>();
+                List<string> listaQuery = new List<string>();
 
                 foreach (var item in listaParametro)
                 {
@@ -35,22 +35,21 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
                     else if (item.Valor != null)
                     {
                         // Names and values are URL-encoded where the pair is added.
-                        string valor = item.Valor?.ToString();
+                        string? valor = item.Valor.ToString();
 
                         // Dates use DataHora.ToStringJsonFormat so the format does not depend on
                         // culture.
-                        if (item.Valor?.GetType() == typeof(DateTime))
+                        if (item.Valor is DateTime valorData)
                         {
-                            DateTime? valorData = (DateTime?)item.Valor;
-                            valor = valorData.HasValue ? DataHora.ToStringJsonFormat(valorData.Value) : null;
+                            valor = DataHora.ToStringJsonFormat(valorData);
                         }
 
-                        listaQuery_Temp.Add($"{Uri.EscapeDataString(item.Nome)}={Uri.EscapeDataString(valor ?? "")}");
+                        listaQuery.Add($"{Uri.EscapeDataString(item.Nome)}={Uri.EscapeDataString(valor ?? "")}");
                     }
                 }
 
 
-                string query = string.Join("&", listaQuery_Temp);
+                string query = string.Join("&", listaQuery);
                 // "?" is added only if some value survived; all-null values give the bare route.
                 return rota + (string.IsNullOrEmpty(query) ? null : "?" + query);
             }
