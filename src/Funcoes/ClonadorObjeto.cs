@@ -15,13 +15,13 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
                 // Only public instance properties; every one needs a setter, or SetValue throws.
                 PropertyInfo[] properties = typeof(TObjeto).GetProperties();
                 // TObjeto must have a public parameterless constructor.
-                TObjeto val = Activator.CreateInstance<TObjeto>();
+                TObjeto objetoClonado = Activator.CreateInstance<TObjeto>();
 
                 foreach (PropertyInfo property in properties)
                 {
-                    property.SetValue(val, property.GetValue(entity));
+                    property.SetValue(objetoClonado, property.GetValue(entity));
                 }
-                return val;
+                return objetoClonado;
             }
             catch (Exception ex)
             {

@@ -1,5 +1,4 @@
 using System.IO;
-using System.Numerics;
 using System.Security.Cryptography;
 using System.Text;
 
@@ -56,9 +55,9 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
                 //----------
                 using (MemoryStream msDecrypt = new MemoryStream(ConvertHexStringToArrayBytes(textoEncriptado)))
                 using (CryptoStream csDecrypt = new CryptoStream(msDecrypt, decryptor, CryptoStreamMode.Read))
-                using (StreamReader srEncrypt = new StreamReader(csDecrypt))
+                using (StreamReader srDecrypt = new StreamReader(csDecrypt))
                 {
-                    result = srEncrypt.ReadToEnd();
+                    result = srDecrypt.ReadToEnd();
                 }
                 //----------
                 return result;
@@ -77,10 +76,10 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
             {
                 if(string.IsNullOrEmpty(chave))
                     throw new Exception("A chave de criptografia não pode ser vazia.");
-                string chaveCriptografada = ConvertTextoToHash(chave);
+                string chaveHash = ConvertTextoToHash(chave);
 
                 Rijndael rijndael = Rijndael.Create();
-                rijndael.Key = Encoding.ASCII.GetBytes(chaveCriptografada);
+                rijndael.Key = Encoding.ASCII.GetBytes(chaveHash);
                 rijndael.IV = _listaByteIV;
           
                 return rijndael;
@@ -129,7 +128,7 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
                     //-- Estanciar uma variável para guardar os bytes da conversão.
                     StringBuilder valorGerado = new StringBuilder();
                     //-- Tranformando o texto em bytes.
-                    byte[] bytes = ASCIIEncoding.ASCII.GetBytes(texto);
+                    byte[] bytes = Encoding.ASCII.GetBytes(texto);
                     //-- Gerando através do método os bytes do MD5.
                     byte[] valorGeradoMetodo = md.ComputeHash(bytes);
                     //-- For para colocar os bytes gerados pelo MD5, na variável valorGerado de string.

@@ -17,7 +17,7 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
 
                 foreach (var tipoBusca in listaTipoFilho)
                 {
-                    foreach (PropertyInfo propertyInfo in propertyInfos.Cast<PropertyInfo>().Where(propertyInfo => tipoBusca.Tipo == propertyInfo.PropertyType))
+                    foreach (PropertyInfo propertyInfo in propertyInfos.Where(propertyInfo => tipoBusca.Tipo == propertyInfo.PropertyType))
                     {
                         listaInclude.Add(propertyInfo.Name);
 
@@ -34,10 +34,7 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
                             List<string> listaIncludeAdicional = GerarIncludes(tipoBusca.Tipo, tipoBusca.ListaOutroTipo);
                             foreach (string item in listaIncludeAdicional)
                             {
-                                if (tipoBusca.ListaOutroTipo != null)
-                                {
-                                    listaInclude.Add($"{propertyInfo.Name}.{item}");
-                                }
+                                listaInclude.Add($"{propertyInfo.Name}.{item}");
                             }
                         }
                     }

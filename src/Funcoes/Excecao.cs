@@ -16,7 +16,7 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
             string nomeClasse = null;
 
             StackTrace st = new StackTrace();
-            if (st.GetFrames().Count() > 1)
+            if (st.GetFrames().Length > 1)
             {
                 var metodoAtual = st.GetFrame(1)?.GetMethod();
                 nomeMetodo = metodoAtual?.Name;
@@ -81,7 +81,7 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
         {
             RespostaErro? alerta = erros?.FirstOrDefault(erro => erro.Code == "Alerta");
             if (alerta != null && !string.IsNullOrEmpty(alerta.Message))
-                return new Modelos.ExcecaoAmigavel(alerta.Message);
+                return new ExcecaoAmigavel(alerta.Message);
 
             return new Exception(FormatarErro.ToStringRespostaErro(erros));
         }

@@ -8,12 +8,12 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
     {
         public static List<RespostaErro> RespostaErro(Exception ex)
         {
-            List<RespostaErro> respostErro = null;
+            List<RespostaErro> respostaErro = null;
 
             if (ex != null)
             {
-                respostErro = new List<RespostaErro>();
-                respostErro.Add(new RespostaErro()
+                respostaErro = new List<RespostaErro>();
+                respostaErro.Add(new RespostaErro()
                 {
                     Code = ex.HResult.ToString(),
                     Message = ex.Message,
@@ -21,7 +21,7 @@ namespace ValriRex.Utilitarios.Backend.Funcoes
                 });
             }
 
-            return respostErro;
+            return respostaErro;
         }
         public static List<RespostaErro> RespostaErro(ModelStateDictionary modelState)
         {
